@@ -1,0 +1,9 @@
+namespace PacemakerSimulator
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class SimulatorPlaceholder
+    {
+    }
+}
