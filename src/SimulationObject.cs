@@ -420,8 +420,8 @@ namespace PacemakerSimulator
 
 		/// <summary>
 		/// Keeps each Arrhythmia beat whose gap from the previous P peak is at most 60 / NormalBpm.
-		/// Otherwise it puts in the NormalRhytm beat with the same index, plus a spike. Whichever
-		/// list a beat is taken from must hold that beat in full, or SelectFromList throws.
+		/// Otherwise it puts in the NormalRhytm beat with the same index, plus a spike. A beat cut
+		/// at 4.8 s is taken as far as it goes.
 		/// </summary>
 		private List<Position> TreatAAI()
 		{
@@ -468,13 +468,12 @@ namespace PacemakerSimulator
 		}
 
 		/// <summary>
-		/// Takes indices from, up to but not including to. The List indexer throws
-		/// ArgumentOutOfRangeException past Count.
+		/// Takes indices from, up to but not including to, stopping at the end of the list.
 		/// </summary>
 		private List<Position> SelectFromList(IList<Position> list, int from, int to)
 		{
 			var items = new List<Position>();
-			for (int i = from; i < to; i++)
+			for (int i = from; i < to && i < list.Count; i++)
 			{
 				items.Add(list[i]);
 			}

@@ -104,5 +104,19 @@ namespace PacemakerSimulator.Tests
             Assert.Same(before, simulation.ArrhythmiaWithTreatment);
             Assert.Empty(simulation.ArrhythmiaWithTreatment);
         }
+
+        [Fact]
+        public void DemandPacingTakesTheCutLastBeatOfSinusBradycardia()
+        {
+            var simulation = WithNormalBpm(35);
+            simulation.GenerateSinBradycardia(40);
+
+            simulation.SelectedPacingMode = "AAI";
+            simulation.TreatArrhytmia();
+
+            Assert.Equal(simulation.Arrhythmia, simulation.ArrhythmiaWithTreatment);
+            Assert.Equal(55, simulation.ArrhythmiaWithTreatment.Count);
+            Assert.Empty(Times(simulation.ArrhythmiaWithTreatment, -0.5));
+        }
     }
 }
