@@ -329,11 +329,11 @@ namespace PacemakerSimulator
 				newItemsList.AddRange(items.Select(item => new Position(item.Sec + i * rrInterval, item.MV)));
 			}
 
-			// Skips one RR: after beats at 0 and 1 s, the next start at 4, 5 and 6 s. Only the 4 s
-			// beat fits, so there are no beats at 2 and 3 s.
+			// Skips one RR: after beats at 0 and 1 s, the next start at 3, 4 and 5 s. The 5 s beat
+			// lies past 4.8 s, so only the beat at 2 s is missing.
 			var delay = rrInterval;
 			items = GeneratePositionsForSinRhytm(bpm, np);
-			for (int i = 1; i <= 3; i++)
+			for (int i = 0; i < 3; i++)
 			{
 				newItemsList.AddRange(items.Select(item => new Position(item.Sec + (numberOfRepeats + i) * rrInterval + delay, item.MV)));
 			}
@@ -434,8 +434,8 @@ namespace PacemakerSimulator
 				RR.Add(atrialStimulus[i].Sec - atrialStimulus[i - 1].Sec);
 			}
 
-			// At NormalBpm 80, TH is 0.75 s. The SA block gaps of about 1 s and 3 s both exceed
-			// it, so beats come from NormalRhytm at 0.75 and 1.5 s.
+			// At NormalBpm 80, TH is 0.75 s. The SA block gaps of about 1, 2 and 1 s all exceed
+			// it, so beats come from NormalRhytm at 0.75, 1.5 and 2.25 s.
 			var TH = 60.0 / NormalBpm;
 			var newList = new List<Position>();
 			newList.AddRange(SelectFromList(Arrhythmia, 0, 15));

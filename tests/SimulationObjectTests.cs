@@ -56,12 +56,12 @@ namespace PacemakerSimulator.Tests
         }
 
         [Fact]
-        public void SABlockDropsTheBeatsAtTwoAndThreeSeconds()
+        public void SABlockDropsOnlyTheBeatAtTwoSeconds()
         {
             var simulation = WithNormalBpm(60);
             simulation.GenerateSABlock();
 
-            Assert.Equal(new[] { 0.21, 1.21, 4.21 }, Times(simulation.Arrhythmia, 1.1));
+            Assert.Equal(new[] { 0.21, 1.21, 3.21, 4.21 }, Times(simulation.Arrhythmia, 1.1));
         }
 
         [Fact]
@@ -87,9 +87,9 @@ namespace PacemakerSimulator.Tests
             simulation.TreatArrhytmia();
             var demand = simulation.ArrhythmiaWithTreatment;
             Assert.Equal(simulation.Arrhythmia.Take(15), demand.Take(15));
-            Assert.Equal(new[] { 0.75, 1.5 }, Times(demand, -0.5));
-            Assert.Equal(new[] { 0.21, 0.96, 1.71 }, Times(demand, 1.1));
-            Assert.Equal(15 + 2 * (3 + 15), demand.Count);
+            Assert.Equal(new[] { 0.75, 1.5, 2.25 }, Times(demand, -0.5));
+            Assert.Equal(new[] { 0.21, 0.96, 1.71, 2.46 }, Times(demand, 1.1));
+            Assert.Equal(15 + 3 * (3 + 15), demand.Count);
         }
 
         [Fact]
