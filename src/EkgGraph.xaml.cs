@@ -56,10 +56,6 @@ namespace PacemakerSimulator
             }
         }
 
-        #region Vars
-
-        #endregion
-
         #region Props
 
         public List<Position> HeartRythm
