@@ -125,7 +125,7 @@ namespace PacemakerSimulator
 
                 // This compares brush references, so it matches only lines stroked with the shared
                 // Brushes.Red instance.
-                if (line?.Stroke == System.Windows.Media.Brushes.Red)
+                if (line?.Stroke == Brushes.Red)
                 {
                     children.Add(line);
                 }
@@ -141,7 +141,7 @@ namespace PacemakerSimulator
         /// </summary>
         private int ConvertSecToPoint(double sec)
         {
-            return int.Parse(Math.Round((sec * 10) / 0.04, 0).ToString());
+            return (int)Math.Round((sec * 10) / 0.04, 0);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace PacemakerSimulator
         /// </summary>
         private int ConvertMvToPoint(double mv)
         {
-            return int.Parse(Math.Round((mv * 10) / 0.1, 0).ToString());
+            return (int)Math.Round((mv * 10) / 0.1, 0);
         }
         #endregion
 
